@@ -1,0 +1,7 @@
+/*
+ * Handler signature for broadcast receiver events carrying BroadcastReceiverEventArgs.
+ */
+namespace lib.streaming
+{
+  public delegate void BroadcastReceiverEventHandler(object sender, BroadcastReceiverEventArgs e);
+}

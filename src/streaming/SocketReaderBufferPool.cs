@@ -1,0 +1,58 @@
+using System;
+using System.Collections;
+
+namespace lib.streaming
+{
+	/// <summary>
+	/// Summary description for BufferPool.
+	/// </summary>
+	public class SocketReaderBufferPool
+	{
+		private Queue m_FreeBuffers;
+		private int BUFFER_SIZE = 1024;
+
+		public SocketReaderBufferPool(int a_pool_size, int a_buffer_size){
+			BUFFER_SIZE = a_buffer_size;
+			m_FreeBuffers = new Queue(a_pool_size);
+
+			for (int i = 0; i < a_pool_size; i++)
+			{
+				m_FreeBuffers.Enqueue(new byte[BUFFER_SIZE]);
+			}
+
+		}
+		private void debugOut(Object a_msg, params Object[] a_param){
+			lib.util.Library.debugOut(this,a_msg, a_param);
+		}
+		public byte[] checkout() 
+		{
+			byte[] buffer;
+			if (m_FreeBuffers.Count > 0)
+			{
+				lock(m_FreeBuffers)
+				{
+					if (m_FreeBuffers.Count > 0)
+					{
+						buffer = (byte[]) m_FreeBuffers.Dequeue();
+						return buffer;
+					}
+				}
+			}
+
+			//No More Buffer in pool, Throw llegal Exception	
+			Exception err = new Exception("No Buffer In Buffer Pool, Please Increase The SocketReaderBufferPool Size");
+			throw err;
+		}
+		public void checkin(byte[] buffer) 
+		{
+			lock(m_FreeBuffers)
+			{
+				m_FreeBuffers.Enqueue(buffer);
+			}
+		}
+		public int getSize()
+		{
+			return m_FreeBuffers.Count;
+		}
+	}
+}

@@ -1,0 +1,23 @@
+using System.Runtime.CompilerServices;
+using System.Security.Cryptography;
+using System.Web.Caching;
+using System.Windows.Forms;
+
+using lib.util;
+using lib.info;
+
+namespace lib.streaming
+{
+	/// <summary>
+	/// Summary description for StreamingBinaryMessageData.
+	/// </summary>
+	public class StreamingBinaryMessageData
+	{
+		public byte[] header = null;
+		public byte[] data = null;
+
+		public StreamingBinaryMessageData()
+		{
+		}
+	}
+}

@@ -1,0 +1,7 @@
+namespace lib.streaming
+{
+/*
+  Outline and usage of event StreamingSocketConnectorEventHandler
+*/
+  public delegate void StreamingSocketConnectorEventHandler(object sender, StreamingSocketConnectorEventArgs e);
+}
