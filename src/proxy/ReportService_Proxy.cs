@@ -5,12 +5,9 @@ using System.Runtime.Remoting;
 
 using lib.util;
 using lib.data;
-using lib.license;
 using lib.info;
 using lib.exception;
-using lib.parser;
 using lib.remote;
-using lib.compress;
 
 namespace lib.proxy
 {

@@ -2,7 +2,6 @@ using System.Net;
 using System.Net.Sockets;
 using System.IO.Compression;
 using lib.util;
-using lib.data.IPCMessenger;
 using System.Net.NetworkInformation;
 using System.Windows.Forms;
 using System.ComponentModel;

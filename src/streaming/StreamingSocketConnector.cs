@@ -9,7 +9,6 @@ using System.Text;
 using System.Threading;
 using System.Web.Caching;
 using System.Windows.Forms;
-using lib.forms;
 using lib.util;
 using lib.info;
 using lib.service;
