@@ -11,7 +11,7 @@ namespace lib.proxy
 	/// <summary>
 	/// Summary description for BroadcastCentreProxyImpl.
 	/// </summary>
-	public class BroadcastCentreProxyImpl : IBroadcastCentre
+	public class BroadcastCentreProxyImpl : IBroadcastCentre, IService
 	{
 		private string serviceName = null;
 		private BroadcastCentreProxy service = null;

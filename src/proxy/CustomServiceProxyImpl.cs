@@ -10,7 +10,7 @@ namespace lib.proxy
 	/// <summary>
 	/// Summary description for CustomServiceProxyImpl.
 	/// </summary>
-	public class CustomServiceProxyImpl : ICustomService
+	public class CustomServiceProxyImpl : ICustomService, IService
 	{
 		private string serviceName = null;
 		private CustomServiceProxy service = null;

@@ -9,7 +9,7 @@ using lib.remote;
 
 namespace lib.proxy
 {
-      public class EmailServiceProxyImpl : IEmailService {
+      public class EmailServiceProxyImpl : IEmailService, IService {
 
 		  private String serviceName = null;
 		  private EmailServiceProxy service = null;

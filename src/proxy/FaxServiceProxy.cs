@@ -9,7 +9,7 @@ using lib.remote;
 
 namespace lib.proxy
 {
-      public class FaxServiceProxyImpl : IFaxService {
+      public class FaxServiceProxyImpl : IFaxService, IService {
 
 		  private String serviceName = null;
 		  private FaxServiceProxy service = null;

@@ -8,7 +8,7 @@ using lib.remote;
 
 namespace lib.proxy
 {
-      public class NamingServiceProxyImpl : INamingService {
+      public class NamingServiceProxyImpl : INamingService, IService {
 
 		  private String serviceName = null;
 		  private NamingServiceProxy service = null;

@@ -11,7 +11,7 @@ using lib.remote;
 
 namespace lib.proxy
 {
-      public class QueueManagerProxyImpl : IQueueManager, IStreamingSource {
+      public class QueueManagerProxyImpl : IQueueManager, IStreamingSource, IService {
 
 		  private String serviceName = null;
 		  private QueueManagerProxy service = null;

@@ -15,7 +15,7 @@ using lib.proxy;
 
 namespace lib.proxy
 {
-public class SecurityServiceProxyImpl : ISecurityService
+public class SecurityServiceProxyImpl : ISecurityService, IService
 {
 	private string serviceName = null;
 	private SecurityServiceProxy service = null;
