@@ -1,17 +1,20 @@
 /*
  * The README example: a client of the application server (or of stubs/AppServer) that logs in,
- * saves rows and reads them back, and takes two keys from the sequence generator.
+ * saves rows and reads them back, takes two keys from the sequence generator, and receives an inbox
+ * message through the broadcast centre.
  *
  *   mono Example.exe <host> <port> <user> <password>
  */
 using System;
 using System.Data;
 using System.Text;
+using System.Threading;
 
 using lib.data;
 using lib.info;
 using lib.security;
 using lib.service;
+using lib.streaming;
 using lib.util;
 
 public class Example
@@ -48,6 +51,25 @@ public class Example
 
         ISeqGenerator l_seq = (ISeqGenerator)ObjectRepository.getServerService(ServiceNames.SEQ_GENERATOR);
         Console.WriteLine("keys " + l_seq.getNextKey("order") + ", " + l_seq.getNextKey("order"));
+
+        StreamingSocketConnector l_connector = new StreamingSocketConnector();
+        l_connector.connect(ServiceNames.BROADCAST);
+        BroadcastReceiver l_receiver = new BroadcastReceiver();
+        l_receiver.socketReceiver = l_connector;
+        ManualResetEvent l_received = new ManualResetEvent(false);
+        l_receiver.MessageReceived += delegate(object a_sender, BroadcastReceiverEventArgs a_e)
+        {
+            Console.WriteLine("inbox message: " + ((InboxMessage)a_e.data).alertMessage);
+            l_received.Set();
+        };
+        l_receiver.setFilter(new InboxMessageFilter(l_user, l_login.session.session_id));
+        InboxMessage l_msg = new InboxMessage();
+        l_msg.alertMessage = "hello " + l_user;
+        l_msg.sendUsers.Add(l_user);
+        ((IBroadcastCentre)ObjectRepository.getServerService(ServiceNames.BROADCAST)).sendMsg(l_msg);
+        l_received.WaitOne(10000);
+        l_receiver.Dispose();
+        l_connector.disconnect();
 
         Library.closeConsoleWriter();
     }

@@ -23,7 +23,7 @@ namespace lib.streaming
 				return p_tag_ascii;
 			}
 			set{
-				int number = Convert.ToInt16(tagAsciiCode);
+				int number = Convert.ToInt16(value);
 				if(number > 0 && number < 256){
 					p_tag_ascii = value;
 				}else{

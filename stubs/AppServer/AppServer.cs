@@ -34,6 +34,14 @@ namespace AppServer
         public static NamingService naming = new NamingService();
         public static DBEngineService dbEngine = new DBEngineService();
         public static SecurityService security = new SecurityService();
+        public static StreamingPart streaming = new StreamingPart();
+        public static BroadcastCentreService broadcastCentre = new BroadcastCentreService();
+        public static QueueManagerService queueManager = new QueueManagerService();
+
+        /// <summary>
+        /// the queue manager's service name; ServiceNames has none
+        /// </summary>
+        public const string QUEUE_MANAGER = "QueueManager";
 
         public static void Main(string[] a_args)
         {
@@ -90,6 +98,9 @@ namespace AppServer
             publish(ServiceNames.REPORT, "ReportService", new SecureReportService(), new lib.proxy.ReportServiceProxy());
             publish(ServiceNames.SEQ_GENERATOR, "SeqGenerator", new SecureSeqGenerator(), new lib.proxy.SeqGeneratorProxy());
             publish(ServiceNames.CUSTOM, "CustomService", new SecureCustomService(), new lib.proxy.CustomServiceProxy());
+            streaming.start();
+            publish(ServiceNames.BROADCAST, "BroadcastCentre", new SecureBroadcastCentre(), new lib.proxy.BroadcastCentreProxy());
+            publish(QUEUE_MANAGER, "QueueManager", new SecureQueueManager(), new lib.proxy.QueueManagerProxy());
         }
 
         public static BlowfishECB newEncryption(string a_key)
