@@ -29,7 +29,6 @@ namespace AppServer
         public static string directory = Path.Combine(Path.GetTempPath(), "AppServer");
         public static string encryptionKey = Guid.NewGuid().ToString("N");
         public static int port;
-        public static IChannel channel;
 
         public static NamingService naming = new NamingService();
         public static DBEngineService dbEngine = new DBEngineService();
@@ -80,15 +79,16 @@ namespace AppServer
             l_props["name"] = "appserver";
             l_props["port"] = a_port;
             l_props["bindTo"] = "127.0.0.1";
+            IChannel l_channel;
             if (AppInfo.ChannelRemoting == "http")
             {
-                channel = new System.Runtime.Remoting.Channels.Http.HttpChannel(l_props, null, null);
+                l_channel = new System.Runtime.Remoting.Channels.Http.HttpChannel(l_props, null, null);
             }
             else
             {
-                channel = new System.Runtime.Remoting.Channels.Tcp.TcpChannel(l_props, null, null);
+                l_channel = new System.Runtime.Remoting.Channels.Tcp.TcpChannel(l_props, null, null);
             }
-            ChannelServices.RegisterChannel(channel, false);
+            ChannelServices.RegisterChannel(l_channel, false);
 
             publish(ServiceNames.NAMING, "NamingService", new SecureNamingService(), new lib.proxy.NamingServiceProxy());
             publish(ServiceNames.DB_ENGINE, "DBEngine", new SecureDBEngine(), new lib.proxy.DBEngineProxy());
