@@ -41,6 +41,7 @@ namespace lib.tests
             Assert.Equal(0m, Library.fromShortFormString(""));
             Assert.Equal(2000m, Library.toDecimalFromShortFormString("2K"));
             Assert.Equal(7m, Library.toDecimalFromShortFormString("7"));
+            Assert.Equal(250m, Library.toDecimalFromShortFormString("250"));
         }
 
         [Fact]

@@ -90,6 +90,15 @@ namespace lib.tests
             DataTable l_removed = l_src.Copy();
             Library.removeDataRow(l_removed, l_dest, "id,name");
             Assert.Equal(new[] { "A", "C" }, l_removed.Select().Select(l_r => (string)l_r["id"]).ToArray());
+            DataTable l_orders = new DataTable("order");
+            l_orders.Columns.Add("order_id", typeof(string));
+            l_orders.Rows.Add("A");
+            // a second call on the same source passes over the row the first one deleted
+            Library.removeDataRow(l_removed, l_orders, "id", "order_id");
+            Assert.Equal(new[] { "C" }, l_removed.Select().Select(l_r => (string)l_r["id"]).ToArray());
+            DataTable l_retained = l_src.Copy();
+            Library.retainDataRow(l_retained, l_orders, "id", "order_id");
+            Assert.Equal(new[] { "A" }, l_retained.Select().Select(l_r => (string)l_r["id"]).ToArray());
 
             Library.retainDataRow(l_src, l_dest, "id");
             Assert.Equal(new[] { "B", "C" }, l_src.Select().Select(l_r => (string)l_r["id"]).ToArray());

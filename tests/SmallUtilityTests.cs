@@ -119,6 +119,7 @@ namespace lib.tests
         [InlineData(ReportParam.ExportFormat.doc, ".doc")]
         [InlineData(ReportParam.ExportFormat.html, ".html")]
         [InlineData(ReportParam.ExportFormat.csv, ".csv")]
+        [InlineData(ReportParam.ExportFormat.txt, ".txt")]
         [InlineData(ReportParam.ExportFormat.defaultFormat, ".rpt")]
         public void reportNameFollowsTheExportFormat(ReportParam.ExportFormat a_format, string a_ext)
         {

@@ -126,6 +126,32 @@ namespace lib.tests
             l_receiver.Dispose();
         }
 
+        private class FinalizedReceiver : BroadcastReceiver
+        {
+            public void finalize()
+            {
+                Dispose(false);
+            }
+        }
+
+        [Fact]
+        public void finalizerOfReceiverWhoseConnectionIsGoneDoesNotThrow()
+        {
+            BlockingCollection<string> l_events = new BlockingCollection<string>();
+            StreamingSocketConnector l_connector = new StreamingSocketConnector();
+            l_connector.connect(ServiceNames.BROADCAST);
+            l_connector.SocketDisconnected += (s, e) => l_events.Add("connector");
+            FinalizedReceiver l_receiver = new FinalizedReceiver();
+            l_receiver.socketReceiver = l_connector;
+            l_receiver.setFilter(new InboxMessageFilter("alice", "session-a"));
+
+            AppServer.AppServer.streaming.disconnect(l_connector.distributorId);
+            Assert.Equal("connector", next(l_events));
+
+            GC.SuppressFinalize(l_receiver);
+            l_receiver.finalize();
+        }
+
         private static QueueDistributor newDistributor(BlockingCollection<object> a_distributed)
         {
             QueueDistributor l_dist = new QueueDistributor();

@@ -101,6 +101,7 @@ namespace lib.info
                 case ReportParam.ExportFormat.doc: t_postfix = "doc"; break;
                 case ReportParam.ExportFormat.html: t_postfix = "html"; break;
                 case ReportParam.ExportFormat.csv: t_postfix = "csv"; break;
+                case ReportParam.ExportFormat.txt: t_postfix = "txt"; break;
                 case ReportParam.ExportFormat.defaultFormat: t_postfix = "rpt"; break;
             }
 			return reportKey + "_" + DateTime.Now.ToString("yyyyMMddHHmmss") + "." + t_postfix;

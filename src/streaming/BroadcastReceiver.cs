@@ -47,7 +47,7 @@ namespace lib.streaming {
       base.Dispose(disposing);
 
       debugOut("dispose broadcast receiver");
-      socketReceiver = null;
+      if (disposing) socketReceiver = null;
     }
 
     #region event handling

@@ -886,12 +886,12 @@ namespace lib.util
 			IDictionary l_cache = new Hashtable();
 			string[] l_src_cols = a_src_col_name.Split(new char[] { ',' });
 			string l_id;
-			foreach (DataRow l_src_row in a_src_table.Rows)
+			foreach (DataRow l_src_row in a_src_table.Select())
 			{
 				l_id = "";
 				foreach (string l_col in l_src_cols)
 				{
-					l_id = l_id + l_col + "=" + l_src_row[l_col].ToString() + ",";
+					l_id = l_id + "=" + l_src_row[l_col].ToString() + ",";
 				}
 				l_cache[l_id] = l_src_row;
 			}
@@ -903,7 +903,7 @@ namespace lib.util
 				l_dest_id = "";
 				foreach (string l_col in l_dest_cols)
 				{
-					l_dest_id = l_dest_id + l_col + "=" + l_dest_row[l_col].ToString() + ",";
+					l_dest_id = l_dest_id + "=" + l_dest_row[l_col].ToString() + ",";
 				}
 				l_row = (DataRow)l_cache[l_dest_id];
 				if (l_row != null)
@@ -930,12 +930,12 @@ namespace lib.util
 			IDictionary l_cache = new Hashtable();
 			string[] l_dest_cols = a_dest_col_name.Split(new char[] { ',' });
 			string l_dest_id;
-			foreach (DataRow l_dest_row in a_dest_table.Rows)
+			foreach (DataRow l_dest_row in a_dest_table.Select())
 			{
 				l_dest_id = "";
 				foreach (string l_col in l_dest_cols)
 				{
-					l_dest_id = l_dest_id + l_col + "=" + l_dest_row[l_col].ToString() + ",";
+					l_dest_id = l_dest_id + "=" + l_dest_row[l_col].ToString() + ",";
 				}
 				l_cache[l_dest_id] = l_dest_row;
 			}
@@ -946,7 +946,7 @@ namespace lib.util
                 l_id = "";
 				foreach (string l_col in l_src_cols)
 				{
-					l_id = l_id + l_col + "=" + l_src_row[l_col].ToString() + ",";
+					l_id = l_id + "=" + l_src_row[l_col].ToString() + ",";
 				}
                 if (!l_cache.Contains(l_id))
                 {
@@ -1225,7 +1225,7 @@ namespace lib.util
 				{
 					l_mul = 1000;
 				}
-                return Library.toDecimal(a_value.Substring(0, a_value.Length - 1)) * l_mul;
+                if (l_mul > 1) return Library.toDecimal(a_value.Substring(0, a_value.Length - 1)) * l_mul;
 			}
 			return Library.toDecimal(a_value);
         }
