@@ -75,6 +75,11 @@ namespace lib.tests
             Assert.Equal(5m, l_dict["qty"]);
         }
 
+        private static string[] ids(DataTable a_table)
+        {
+            return a_table.Select().Select(l_r => (string)l_r["id"]).ToArray();
+        }
+
         [Fact]
         public void removeAndRetainRowsByKeyColumns()
         {
@@ -89,19 +94,19 @@ namespace lib.tests
 
             DataTable l_removed = l_src.Copy();
             Library.removeDataRow(l_removed, l_dest, "id,name");
-            Assert.Equal(new[] { "A", "C" }, l_removed.Select().Select(l_r => (string)l_r["id"]).ToArray());
+            Assert.Equal(new[] { "A", "C" }, ids(l_removed));
             DataTable l_orders = new DataTable("order");
             l_orders.Columns.Add("order_id", typeof(string));
             l_orders.Rows.Add("A");
             // a second call on the same source passes over the row the first one deleted
             Library.removeDataRow(l_removed, l_orders, "id", "order_id");
-            Assert.Equal(new[] { "C" }, l_removed.Select().Select(l_r => (string)l_r["id"]).ToArray());
+            Assert.Equal(new[] { "C" }, ids(l_removed));
             DataTable l_retained = l_src.Copy();
             Library.retainDataRow(l_retained, l_orders, "id", "order_id");
-            Assert.Equal(new[] { "A" }, l_retained.Select().Select(l_r => (string)l_r["id"]).ToArray());
+            Assert.Equal(new[] { "A" }, ids(l_retained));
 
             Library.retainDataRow(l_src, l_dest, "id");
-            Assert.Equal(new[] { "B", "C" }, l_src.Select().Select(l_r => (string)l_r["id"]).ToArray());
+            Assert.Equal(new[] { "B", "C" }, ids(l_src));
         }
 
         [Fact]

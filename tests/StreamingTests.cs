@@ -58,11 +58,11 @@ namespace lib.tests
             return l_msg;
         }
 
-        private static StreamingSocketConnector connectReceiver(BlockingCollection<string> a_received, out BroadcastReceiver a_receiver)
+        private static StreamingSocketConnector connectReceiver<T>(BlockingCollection<string> a_received, out T a_receiver) where T : BroadcastReceiver, new()
         {
             StreamingSocketConnector l_connector = new StreamingSocketConnector();
             l_connector.connect(ServiceNames.BROADCAST);
-            a_receiver = new BroadcastReceiver();
+            a_receiver = new T();
             // disposed while the connection may be gone, so it leaves the server's filter alone
             a_receiver.autoRefreshFilterWhenRemove = false;
             a_receiver.socketReceiver = l_connector;
@@ -109,23 +109,6 @@ namespace lib.tests
             l_connector.disconnect();
         }
 
-        [Fact]
-        public void serverClosingTheConnectionRaisesDisconnected()
-        {
-            BlockingCollection<string> l_events = new BlockingCollection<string>();
-            BroadcastReceiver l_receiver;
-            StreamingSocketConnector l_connector = connectReceiver(new BlockingCollection<string>(), out l_receiver);
-            l_connector.SocketDisconnected += (s, e) => l_events.Add("connector");
-            l_receiver.Disconnected += (s, e) => l_events.Add("receiver");
-
-            AppServer.AppServer.streaming.disconnect(l_connector.distributorId);
-
-            Assert.Equal("connector", next(l_events));
-            Assert.Equal("receiver", next(l_events));
-            Assert.False(l_connector.isFilterSet());
-            l_receiver.Dispose();
-        }
-
         private class FinalizedReceiver : BroadcastReceiver
         {
             public void finalize()
@@ -135,19 +118,21 @@ namespace lib.tests
         }
 
         [Fact]
-        public void finalizerOfReceiverWhoseConnectionIsGoneDoesNotThrow()
+        public void serverClosingTheConnectionRaisesDisconnected()
         {
             BlockingCollection<string> l_events = new BlockingCollection<string>();
-            StreamingSocketConnector l_connector = new StreamingSocketConnector();
-            l_connector.connect(ServiceNames.BROADCAST);
+            FinalizedReceiver l_receiver;
+            StreamingSocketConnector l_connector = connectReceiver(new BlockingCollection<string>(), out l_receiver);
             l_connector.SocketDisconnected += (s, e) => l_events.Add("connector");
-            FinalizedReceiver l_receiver = new FinalizedReceiver();
-            l_receiver.socketReceiver = l_connector;
-            l_receiver.setFilter(new InboxMessageFilter("alice", "session-a"));
+            l_receiver.Disconnected += (s, e) => l_events.Add("receiver");
 
             AppServer.AppServer.streaming.disconnect(l_connector.distributorId);
-            Assert.Equal("connector", next(l_events));
 
+            Assert.Equal("connector", next(l_events));
+            Assert.Equal("receiver", next(l_events));
+            Assert.False(l_connector.isFilterSet());
+            // the finalizer's path leaves the connector alone, so the lost connection does not throw there
+            l_receiver.autoRefreshFilterWhenRemove = true;
             GC.SuppressFinalize(l_receiver);
             l_receiver.finalize();
         }
