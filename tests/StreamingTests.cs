@@ -105,6 +105,8 @@ namespace lib.tests
             l_receiver.requestStreamingData(inbox("requested", "alice", false));
 
             Assert.Equal("requested", next(l_received));
+            // a cleared filter is sent on with the others
+            l_receiver.setFilter(null);
             l_receiver.Dispose();
             l_connector.disconnect();
         }
@@ -232,6 +234,7 @@ namespace lib.tests
             HeaderMessageSocketReader l_reader = new HeaderMessageSocketReader();
             BlockingCollection<string> l_received = new BlockingCollection<string>();
             l_reader.MessageReceived += (s, e) => l_received.Add(Encoding.ASCII.GetString(e.message));
+            l_reader.SocketDisconnected += (s, e) => l_received.Add("disconnected");
             SocketConnector l_connector = new SocketConnector();
             l_connector.socketReader = l_reader;
             Socket l_server = connect(l_connector, l_accepted, l_port);
@@ -245,6 +248,36 @@ namespace lib.tests
             Assert.Equal("first", next(l_received));
             Assert.Equal("second", next(l_received));
             Assert.Equal("third message", next(l_received));
+            // a header of size -1 leaves the stream unreadable, so the reader drops it
+            l_server.Send(new byte[] { 0xFF, 0xFF, 0xFF, 0xFF });
+            Assert.Equal("disconnected", next(l_received));
+            l_connector.disconnect();
+            l_listener.stopListening();
+        }
+
+        [Fact]
+        public void distributorIdArrivingInPiecesIsReadWhole()
+        {
+            BlockingCollection<Socket> l_accepted = new BlockingCollection<Socket>();
+            int l_port;
+            SocketListener l_listener = listen(l_accepted, out l_port);
+            StreamingSocketConnector l_connector = new StreamingSocketConnector();
+            IPConnectionInfo l_info = new IPConnectionInfo();
+            l_info.host = IPAddress.Loopback.ToString();
+            l_info.port = l_port;
+            l_info.idLength = 8;
+            l_connector.setConnectionInfo(l_info);
+            // connect returns once the whole id is read
+            Thread l_connect = new Thread(new ThreadStart(l_connector.connect));
+            l_connect.Start();
+            Socket l_server = next(l_accepted);
+
+            l_server.Send(Encoding.ASCII.GetBytes("abc"));
+            Thread.Sleep(200);
+            l_server.Send(Encoding.ASCII.GetBytes("defgh"));
+
+            Assert.True(l_connect.Join(WAIT));
+            Assert.Equal("abcdefgh", l_connector.distributorId);
             l_connector.disconnect();
             l_listener.stopListening();
         }

@@ -80,6 +80,11 @@ namespace lib.streaming {
         // if messageSize not define, convert header to messageSize
         if (arg.messageSize < 0) setDefaultHeaderSize(arg);
         debugOut("message size after set default header = {0}", arg.messageSize);
+        if (arg.messageSize < 0) {
+          // no message has this size, so the rest of the stream cannot be read: drop the connection
+          a_info.socket.Close();
+          return;
+        }
       }
 
       if (arg.status == HeaderMessageSocketReaderEventArgs.Status.HeaderReceived && a_info.allReadBytes.Length >= arg.messageSize) {
@@ -115,7 +120,7 @@ namespace lib.streaming {
           break;
 
         case MessageFormatMethod.String :
-          a_arg.messageSize = Convert.ToInt32(Library.convertByteArrayToString(a_arg.header));
+          if (!Int32.TryParse(Library.convertByteArrayToString(a_arg.header), out a_arg.messageSize)) a_arg.messageSize = -1;
           debugOut("string header translation {0}-> {1}", a_arg.header, a_arg.messageSize);
           break;
       }

@@ -383,7 +383,11 @@ namespace lib.streaming
 			if(distributorIdLength > 0){
 				debugOut("waiting for distributor id");
 				byte[] idbuffer = new byte[distributorIdLength];
-				socket.Receive(idbuffer);
+				int t_read = 0, t_count = 1;
+				while(t_read < idbuffer.Length && t_count > 0){
+					t_count = socket.Receive(idbuffer, t_read, idbuffer.Length - t_read, SocketFlags.None);
+					t_read += t_count;
+				}
 				_distributorId = System.Text.Encoding.ASCII.GetString(idbuffer).Trim();
 				debugOut("distributor id received = " + _distributorId);
 			}

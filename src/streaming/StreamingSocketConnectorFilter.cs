@@ -48,6 +48,7 @@ namespace lib.streaming
 		private void refreshBroadcastType(){
 			removeAllBroadcastTypes();
 			foreach(StreamingFilter filter in filters.Values) {
+				if(filter == null) continue;
 				foreach(String type in filter.getAllBroadcastTypes())
 					addBroadcastType(type);
 			}
