@@ -132,6 +132,17 @@ namespace lib.tests
         }
 
         [Fact]
+        public void onlyEditedRowsHaveChangedValues()
+        {
+            DataTable l_table = newTable();
+            DataRow l_row = l_table.Rows.Add("A", "bolt");
+            l_table.AcceptChanges();
+            Assert.False(Library.isDataRowValueChanged(l_row));
+            l_row["name"] = "nut";
+            Assert.True(Library.isDataRowValueChanged(l_row));
+        }
+
+        [Fact]
         public void readOnlyTableRefusesChanges()
         {
             DataTable l_table = newTable();
@@ -149,9 +160,10 @@ namespace lib.tests
             l_table.Rows.Add("A", "bolt", 2.5m, null, new DateTime(2026, 3, 4));
             l_table.Rows.Add("B", "nut", 1m, null, new DateTime(2026, 3, 4, 13, 14, 15));
             l_table.Rows.Add("C", "washer", 3m, null, null);
+            l_table.Rows.Add("6\" D", "bolt", 4m, null, null);
 
             string l_csv = Encoding.UTF8.GetString(Library.exportCsv(l_table, Encoding.UTF8, new[] { "id", "qty", "missing", "sys_updtime" })).TrimStart('\uFEFF');
-            Assert.Equal("\"id\",\"qty\",\"sys_updtime\"\r\n\"A\",2.5,2026-03-04\r\n\"B\",1,2026-03-04 13:14:15\r\n\"C\",3,\r\n", l_csv.Replace(Environment.NewLine, "\r\n"));
+            Assert.Equal("\"id\",\"qty\",\"sys_updtime\"\r\n\"A\",2.5,2026-03-04\r\n\"B\",1,2026-03-04 13:14:15\r\n\"C\",3,\r\n\"6\"\" D\",4,\r\n", l_csv.Replace(Environment.NewLine, "\r\n"));
         }
 
         [Fact]

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.Linq;
 using System.Threading;
 using lib.util;
 using Xunit;
@@ -61,10 +62,17 @@ namespace lib.tests
             public int interval;
             public int count;
             public AutoResetEvent ran = new AutoResetEvent(false);
+            public TimerProcess restartOnFirstRun;
+            public ConcurrentQueue<Thread> threads = new ConcurrentQueue<Thread>();
 
             public void run()
             {
-                Interlocked.Increment(ref count);
+                threads.Enqueue(Thread.CurrentThread);
+                if (Interlocked.Increment(ref count) == 1 && restartOnFirstRun != null)
+                {
+                    restartOnFirstRun.endProcess();
+                    restartOnFirstRun.start();
+                }
                 ran.Set();
             }
 
@@ -91,6 +99,24 @@ namespace lib.tests
             int l_count = l_func.count;
             Thread.Sleep(200);
             Assert.Equal(l_count, l_func.count);
+        }
+
+        [Fact]
+        public void timerRestartedAfterEndRunsOnTheNewThreadAlone()
+        {
+            CountingProcess l_func = new CountingProcess();
+            l_func.interval = 20;
+            TimerProcess l_timer = new TimerProcess(l_func);
+            l_func.restartOnFirstRun = l_timer;
+            l_timer.start();
+            while (l_func.count < 6)
+            {
+                Assert.True(l_func.ran.WaitOne(5000));
+            }
+            l_timer.endProcess();
+
+            Thread[] l_threads = l_func.threads.ToArray();
+            Assert.DoesNotContain(l_threads[0], l_threads.Skip(1));
         }
 
         [Fact]

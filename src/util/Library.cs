@@ -475,7 +475,7 @@ namespace lib.util
 
         public static bool isDataRowValueChanged(DataRow a_row)
         {
-            if (a_row.RowState == DataRowState.Added)
+            if (a_row.RowState == DataRowState.Added || a_row.RowState == DataRowState.Unchanged)
             {
                 return false;
             }
@@ -1482,7 +1482,10 @@ namespace lib.util
             {
                 throw new Exception("File " + a_filename + " does not exist in Executing Assembly, make sure the file is marked as embedded resource when compilation");
             }
-            return new StreamReader(l_input).ReadToEnd();
+            using (StreamReader l_reader = new StreamReader(l_input))
+            {
+                return l_reader.ReadToEnd();
+            }
         }
 
 		public static string readTextFile(string a_filename)
@@ -1900,7 +1903,7 @@ namespace lib.util
                     }
                     if (a_table.Columns[l_cols[l_i].ToString()].DataType == typeof(string))
                     {
-                        l_writer.Write("\"" + l_row[l_cols[l_i].ToString()].ToString() + "\"");
+                        l_writer.Write("\"" + l_row[l_cols[l_i].ToString()].ToString().Replace("\"", "\"\"") + "\"");
 
                     }
                     else if (a_table.Columns[l_cols[l_i].ToString()].DataType == typeof(DateTime))
@@ -2408,6 +2411,7 @@ namespace lib.util
                 {
                     Library.logMessage("Library", "installed CLR = " + l_strclr);
                 }
+                l_regkey.Close();
             }
 
             l_regkey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\NET Framework Setup\NDP");
@@ -2418,6 +2422,7 @@ namespace lib.util
                 {
                     Library.logMessage("Library", "installed CLR = " + l_strclr);
                 }
+                l_regkey.Close();
             }
 
         }

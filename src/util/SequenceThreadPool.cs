@@ -110,13 +110,16 @@ namespace lib.util
 		/// chain of same-key messages.
 		/// </summary>
 		protected override void Dispose( bool disposing )	{
-			this.isRunning=false;
-			while(threads.Count>0){
-				WorkerThreadRunnable r = (WorkerThreadRunnable)threads.Dequeue();
-				onAvailableThreadSizeChanged(EventArgs.Empty);
-				r.run(null);
+			// the dispatcher dequeues under the same lock, so the queues are not emptied under it
+			lock(this){
+				this.isRunning=false;
+				while(threads.Count>0){
+					WorkerThreadRunnable r = (WorkerThreadRunnable)threads.Dequeue();
+					onAvailableThreadSizeChanged(EventArgs.Empty);
+					r.run(null);
+				}
+				messages.Clear();
 			}
-			messages.Clear();
 			runReady.Set();
 			base.Dispose( disposing );
 		}
@@ -174,14 +177,16 @@ namespace lib.util
 		void processWorkItem(){
 			while(isRunning){
 				waitForReady();
-				if(isRunning){
-					SeqMessage msg = (SeqMessage)messages.Dequeue();
-					onMessageQueueSizeChanged(EventArgs.Empty);
-					//make sure follow by same sort key only run one at a time.
-					if(this.markItemWorking(msg)){
-						WorkerThreadRunnable runnable=(WorkerThreadRunnable)threads.Dequeue();
-						onAvailableThreadSizeChanged(EventArgs.Empty);
-						runnable.run(msg);
+				lock(this){
+					if(isRunning){
+						SeqMessage msg = (SeqMessage)messages.Dequeue();
+						onMessageQueueSizeChanged(EventArgs.Empty);
+						//make sure follow by same sort key only run one at a time.
+						if(this.markItemWorking(msg)){
+							WorkerThreadRunnable runnable=(WorkerThreadRunnable)threads.Dequeue();
+							onAvailableThreadSizeChanged(EventArgs.Empty);
+							runnable.run(msg);
+						}
 					}
 				}
 			}//end while

@@ -15,6 +15,7 @@ namespace lib.util
 	{
 		AutoResetEvent ready = new AutoResetEvent(false);
 		bool quit=true;
+		Thread worker=null;
 		ITimerProcess func=null;
 		public TimerProcess(ITimerProcess a_func)
 		{
@@ -38,7 +39,8 @@ namespace lib.util
 		public void start(){
 			if(!isStarted()){
 				quit=false;
-				new Thread(new ThreadStart(run)).Start();
+				worker=new Thread(new ThreadStart(run));
+				worker.Start();
 			}else{
 				debugOut("timer already started");
 			}
@@ -56,7 +58,8 @@ namespace lib.util
 		}
 
 		void run(){
-			while(quit==false){
+			// a thread that a later start replaced stops, though quit is false again
+			while(quit==false && worker==Thread.CurrentThread){
 				try{
 					int interval = func.getInterval();
 					// The interval is read again each cycle, so the job can change its own period;
@@ -67,7 +70,7 @@ namespace lib.util
 						ready.WaitOne();
 					}
 
-					if(quit==false){
+					if(quit==false && worker==Thread.CurrentThread){
 						func.run();
 					}
 				}catch(Exception x){
