@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Threading;
 using lib.info;
 using Xunit;
 
@@ -46,6 +47,25 @@ namespace lib.tests
             Assert.Equal(new[] { "r3" }, data(l_table.getIndexedRows("byService", "s1")));
             Assert.Empty(l_table.getIndexedRows("byService", "s2"));
             Assert.Equal(new[] { "r3" }, data(l_table.getAllRows()));
+        }
+
+        [Fact]
+        public void allRowsAreReadWhileRowsAreAdded()
+        {
+            SearchTable l_table = new SearchTable("host");
+            Thread l_adder = new Thread(() =>
+            {
+                for (int l_i = 0; l_i < 20000; l_i++)
+                {
+                    l_table.addRow("r" + l_i, "h" + l_i);
+                }
+            });
+            l_adder.Start();
+            while (l_adder.IsAlive)
+            {
+                l_table.getAllRows();
+            }
+            Assert.Equal(20000, l_table.getAllRows().Length);
         }
 
         [Fact]

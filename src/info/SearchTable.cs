@@ -79,13 +79,15 @@ namespace lib.info
 		}
 
 		public void createIndex(String a_index_name, String a_index_fields){
-			Index t_index = new Index(a_index_name, this.allRows, a_index_fields);
-			this.allIndexes[a_index_name] = t_index;
+			lock(this) {
+				Index t_index = new Index(a_index_name, this.allRows, a_index_fields);
+				this.allIndexes[a_index_name] = t_index;
+			}
 		}
 
 		private static Row[] NO_ROWS = new Row[0] ;
 		public Row[] getAllRows(){
-			lock(this.allRows){
+			lock(this){
 				Row[] t_rows = new Row[this.allRows.Count];
 				this.allRows.Values.CopyTo(t_rows, 0);
 				return t_rows;
