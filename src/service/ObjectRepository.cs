@@ -82,7 +82,7 @@ namespace lib.service {
         {
             HostInfo info = (HostInfo) serverHostInfo[a_server_code] ;
             
-            if (info != null && !Library.isEmpty(info.name)) {
+            if (info != null && !Library.isEmpty(info.serverName)) {
                 return info.serverName ;
             }
             
