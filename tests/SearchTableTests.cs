@@ -61,10 +61,12 @@ namespace lib.tests
                 }
             });
             l_adder.Start();
-            while (l_adder.IsAlive)
+            // bounded, as the reads may keep the adder waiting for the lock
+            for (int l_i = 0; l_i < 20000 && l_adder.IsAlive; l_i++)
             {
                 l_table.getAllRows();
             }
+            l_adder.Join();
             Assert.Equal(20000, l_table.getAllRows().Length);
         }
 
