@@ -72,6 +72,6 @@ namespace lib.security {
         public string user ;
         public string hashMethod ;          // Hash Method used in client side to process password
         public string sessionId ; 
-        public string createTime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") ;
+        public string createTime = DateTime.Now.ToString(lib.info.Constants.FormatDateTime) ;
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using lib.info;
 
 namespace lib.streaming {
   [Serializable()]
@@ -11,7 +12,7 @@ namespace lib.streaming {
     public abstract bool filter(StreamingMessage a_obj);
 
     protected void addBroadcastType(string a_broadcast_type) {
-      if (broadcastTypes.Contains("***ALL_MSG***")) {
+      if (broadcastTypes.Contains(Constants.AllBroadcastMessages)) {
         throw new Exception("The filter already listens to all messages");
       }
 
@@ -31,7 +32,7 @@ namespace lib.streaming {
     }
 
     public bool isListeningBroadcastType(string[] a_broadcast_type) {
-      if (broadcastTypes.Contains("***ALL_MSG***")) {
+      if (broadcastTypes.Contains(Constants.AllBroadcastMessages)) {
         return true;
       }
 

@@ -138,7 +138,7 @@ namespace lib.streaming
 		}
 
 		private void init(){
-			msgReader.headerSize = 4;
+			msgReader.headerSize = Constants.StreamingSourceDefaultBinaryMessageHeaderLength;
 			msgReader.formatMethod = MessageFormatMethod.Binary;
 			funcOnStreamingMessageReceived = new ConnectorEventHandler(onStreamingMessageReceived);
 			funcOnSocketDisconnected = new ConnectorEventHandler(onSocketDisconnected);

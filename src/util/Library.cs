@@ -813,8 +813,8 @@ namespace lib.util
 
         public static void setSysColumnValues(DataTable a_table, string a_user, DateTime a_time)
         {
-            DataColumn l_user = a_table.Columns["sys_user"];
-            DataColumn l_time = a_table.Columns["sys_updtime"];
+            DataColumn l_user = a_table.Columns[Constants.SysFieldUpdateUser];
+            DataColumn l_time = a_table.Columns[Constants.SysFieldUpdateTime];
             if (l_user != null || l_time != null)
             {
                 DataRow[] l_rows = a_table.Select(null, null, DataViewRowState.Added | DataViewRowState.ModifiedCurrent);
@@ -822,11 +822,11 @@ namespace lib.util
                 {
                     if (l_time != null)
                     {
-                        l_row["sys_updtime"] = a_time;
+                        l_row[Constants.SysFieldUpdateTime] = a_time;
                     }
                     if (l_user != null)
                     {
-                        l_row["sys_user"] = a_user;
+                        l_row[Constants.SysFieldUpdateUser] = a_user;
                     }
                 }
             }
@@ -1615,7 +1615,7 @@ namespace lib.util
 
 		public static DateTime toDateTime(object a_value)
 		{
-			return Library.toDateTime(a_value, "yyyy-MM-dd HH:mm:ss");
+			return Library.toDateTime(a_value, Constants.FormatDateTime);
 		}
 
 		public static DateTime toDateTime(object a_value, string a_format)
@@ -1911,8 +1911,8 @@ namespace lib.util
                         if (l_row[l_cols[l_i].ToString()] != Convert.DBNull)
                         {
                             DateTime l_d = Library.toDateTime(l_row[l_cols[l_i].ToString()]);
-                            l_writer.Write(l_d.ToString("yyyy-MM-dd"));
-                            string l_t = l_d.ToString("HH:mm:ss");
+                            l_writer.Write(l_d.ToString(Constants.FormatDate));
+                            string l_t = l_d.ToString(Constants.FormatTime);
                             if (l_t != "00:00:00")
                             {
                                 l_writer.Write(" " + l_t);
@@ -2082,11 +2082,11 @@ namespace lib.util
             {
                 if (Library.isEmpty(l_lookup_row["shortcut"]))
                 {
-                    l_lookup_row["name"] = l_lookup_row["lookup_key"] + " - " + Library.msg(a_language, "Lookup." + l_lookup_row["sys_lookup_key"] + "." + l_lookup_row["lookup_key"]);
+                    l_lookup_row["name"] = l_lookup_row["lookup_key"] + " - " + Library.msg(a_language, Constants.ResSysLookup + l_lookup_row["sys_lookup_key"] + "." + l_lookup_row["lookup_key"]);
                 }
                 else
                 {
-                    l_lookup_row["name"] = l_lookup_row["shortcut"] + " - " + Library.msg(a_language, "Lookup." + l_lookup_row["sys_lookup_key"] + "." + l_lookup_row["lookup_key"]) + " (" + l_lookup_row["lookup_key"] + ")";
+                    l_lookup_row["name"] = l_lookup_row["shortcut"] + " - " + Library.msg(a_language, Constants.ResSysLookup + l_lookup_row["sys_lookup_key"] + "." + l_lookup_row["lookup_key"]) + " (" + l_lookup_row["lookup_key"] + ")";
                 }
                 a_table.AcceptChanges();
             }
@@ -2289,7 +2289,7 @@ namespace lib.util
             }
             else
             {
-                string l_cmp_time = a_curr_time.ToString("HH:mm:ss");
+                string l_cmp_time = a_curr_time.ToString(Constants.FormatTime);
                 foreach (string l_time in a_time.Split(new char[] { ',' }))
                 {
                     string[] l_times = l_time.Split(new char[] { '-' });
