@@ -60,21 +60,18 @@ namespace lib.info
 		}		
 		public bool IncludeReportDataSource{
 			get{
-				string t_input = getString("IncludeReportDataSource");
-				return t_input == "Y";
+				return getString("IncludeReportDataSource") == "Y";
 			}
 		}
 		
 		public bool PdfReporting{
 			get{
-				string t_pdfInput = getString("PdfReporting");
-				return t_pdfInput == "Y";
+				return getString("PdfReporting") == "Y";
 			}
 		}
 		public bool IsSingleUserLogin{
 			get{
-				String t_item = getString("IsSingleUserLogin");
-				return t_item == "Y";
+				return getString("IsSingleUserLogin") == "Y";
 			}
 		}
 		/// <summary>
@@ -82,20 +79,17 @@ namespace lib.info
 		/// </summary>
 		public String DbBackupPath{
 			get{
-				String t_item = getString("DbBackupPath");
-				return t_item;
+				return getString("DbBackupPath");
 			}
 		}
 		public String SMTP{
 			get{
-				String t_item = getString("SMTP");
-				return t_item;
+				return getString("SMTP");
 			}
 		}
 		public String SMTPUserAndPassword{
 			get{
-				String t_item = getString("SMTPUserAndPassword");
-				return t_item;
+				return getString("SMTPUserAndPassword");
 			}
 		}
 	}

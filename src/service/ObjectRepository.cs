@@ -18,10 +18,7 @@ namespace lib.service {
 
         public static IClientChannelSinkProvider createClientSinkProvider()
         {
-            IClientChannelSinkProvider clientSinkProvider = null ;
-            clientSinkProvider = new BinaryClientFormatterSinkProvider() ;
-            
-            return clientSinkProvider ;
+            return new BinaryClientFormatterSinkProvider() ;
         }
 
         private static void initClient() 
@@ -127,11 +124,9 @@ namespace lib.service {
             initClient() ;
 
             Type proxyType = Library.getType(a_info.serviceClassName + "Proxy" ) ;
-            object proxyObject = Activator.GetObject(proxyType,
+            return Activator.GetObject(proxyType,
                 a_info.channel + "://" + a_info.serverName + ":" + a_info.servicePort 
                     + "/" + a_info.serviceName) ;
-
-            return proxyObject ;
         }
         
         public static IService bindServerService(RemoteInfo a_info)
@@ -139,10 +134,8 @@ namespace lib.service {
             object proxyObject = bindServerServiceProxy(a_info) ;
             
             Type proxyImplType = Library.getType(a_info.serviceClassName + "ProxyImpl" ) ;
-            object proxyImplObject = Activator.CreateInstance(proxyImplType, 
+            return (IService) Activator.CreateInstance(proxyImplType, 
                 new object[] {a_info.serviceName, proxyObject}) ;
-            
-            return (IService) proxyImplObject ;
         }
         
         public static RemoteInfo getServerServiceInfo(string a_name)
@@ -171,8 +164,7 @@ namespace lib.service {
             
             foreach (string key in services.Keys) {
                 if (key.Split(':')[0] == "127.0.0.1") {
-                    object value = services[key] ;
-                    list.Add(value) ;
+                    list.Add(services[key]) ;
                 }
             }
             
@@ -206,29 +198,28 @@ namespace lib.service {
         
         public static object getServerService(string a_name, string a_host, int a_port)
         {
-            string name = a_name ;
             string host = (Library.isEmpty(a_host)) ? AppInfo.HostRemoting : a_host ;
             int port = (a_port > 0) ? a_port :AppInfo.PortRemoting ;
             
-            object proxy = getServerServiceFromCache(host, port, name) ;
+            object proxy = getServerServiceFromCache(host, port, a_name) ;
             
             if (proxy == null) {
-                debugOut("connect application server object " + host + ":" + port + ":" + name) ;
+                debugOut("connect application server object " + host + ":" + port + ":" + a_name) ;
                    
                 INamingService nsService = connectNamingService(host, port) ;
                 RemoteInfo info = nsService.getServiceInfo(a_name);
                 
                 if (info == null) {
-                    throw new Exception("Service " + name + " Cannot Be Found") ;
+                    throw new Exception("Service " + a_name + " Cannot Be Found") ;
                 }
                 
                 info.serverName = host ;
                 proxy = bindServerService(info);
                  
-                setServerServiceCache(host, port, name, proxy) ;
-                debugOut("end connect application server object " + name) ;
+                setServerServiceCache(host, port, a_name, proxy) ;
+                debugOut("end connect application server object " + a_name) ;
                 if (proxy == null)
-                    throw new Exception("Service " + name + " Cannot Be Found") ;
+                    throw new Exception("Service " + a_name + " Cannot Be Found") ;
             }
             
             return proxy;

@@ -26,22 +26,19 @@ namespace lib.streaming
 		}
 		public byte[] checkout() 
 		{
-			byte[] buffer;
 			if (m_FreeBuffers.Count > 0)
 			{
 				lock(m_FreeBuffers)
 				{
 					if (m_FreeBuffers.Count > 0)
 					{
-						buffer = (byte[]) m_FreeBuffers.Dequeue();
-						return buffer;
+						return (byte[]) m_FreeBuffers.Dequeue();
 					}
 				}
 			}
 
 			//No More Buffer in pool, Throw llegal Exception	
-			Exception err = new Exception("No Buffer In Buffer Pool, Please Increase The SocketReaderBufferPool Size");
-			throw err;
+			throw new Exception("No Buffer In Buffer Pool, Please Increase The SocketReaderBufferPool Size");
 		}
 		public void checkin(byte[] buffer) 
 		{

@@ -239,8 +239,7 @@ namespace lib.streaming
 		private void socketReader_MessageReceived(object sender, HeaderMessageSocketReaderEventArgs e)
 		{
 			try{
-				HeaderMessageSocketReaderEventArgs eventArg = (HeaderMessageSocketReaderEventArgs)e;
-				byte[] data = eventArg.message;
+				byte[] data = e.message;
 				switch(msgReader.formatMethod){
 					case MessageFormatMethod.Binary:
 						StreamingMessage msg = (StreamingMessage) Library.deserializeFromByteArray(data,isDataCompressed,false);

@@ -79,13 +79,12 @@ namespace lib.util
 
         public static void checkRowValueByRegex(DataRow a_row, string a_field, string a_regex_format)
         {
-            string l_field = a_field;
-            DataColumn l_col = a_row.Table.Columns[l_field];
+            DataColumn l_col = a_row.Table.Columns[a_field];
             if (l_col == null)
             {
                 throw new Exception("Column cannot be found " + a_field);
             }
-            object l_val = a_row[l_field];
+            object l_val = a_row[a_field];
             if (!Convert.DBNull.Equals(l_val))
             {
                 if (l_val is string)
@@ -649,11 +648,9 @@ namespace lib.util
 		{
 			IList l_ret = new ArrayList();
 			Assembly[] l_ass = Thread.GetDomain().GetAssemblies();
-			AppVersionInfo l_vi;
 			foreach (Assembly l_a in l_ass)
 			{
-				l_vi = getAssemblyVersionInfo(l_a);
-				l_ret.Add(l_vi);
+				l_ret.Add(getAssemblyVersionInfo(l_a));
 			}
 			return l_ret;
 		}
@@ -770,7 +767,7 @@ namespace lib.util
         {
             foreach (DataColumn l_col in a_table.Columns)
             {
-                if (l_col.DataType.Equals(typeof(decimal)) || l_col.DataType.Equals(typeof(decimal)))
+                if (l_col.DataType.Equals(typeof(decimal)))
                 {
                     l_col.DefaultValue = 0;
                 }
@@ -781,7 +778,7 @@ namespace lib.util
         {
             foreach (DataColumn l_col in a_row.Table.Columns)
             {
-                if (l_col.DataType.Equals(typeof(decimal)) || l_col.DataType.Equals(typeof(decimal)))
+                if (l_col.DataType.Equals(typeof(decimal)))
                 {
                     a_row[l_col] = 0;
                 }
@@ -1327,7 +1324,7 @@ namespace lib.util
 			IDictionary l_sysdesc = new Hashtable();
 			foreach (DataRow l_row in a_table.Rows)
 			{
-				l_sysdesc[(string)(l_row[a_key_field].ToString())] = l_row;
+				l_sysdesc[l_row[a_key_field].ToString()] = l_row;
 			}
 			return l_sysdesc;
 		}
@@ -1337,7 +1334,7 @@ namespace lib.util
             IDictionary l_sysdesc = new Hashtable();
             foreach (DataRow l_row in a_table.Rows)
             {
-                string l_key = (string)(l_row[a_key_field].ToString());
+                string l_key = l_row[a_key_field].ToString();
                 IList l_list = l_sysdesc[l_key] as IList;
                 if (l_list == null)
                 {
@@ -1356,7 +1353,7 @@ namespace lib.util
             {
                 foreach (DataRow l_row in a_table.Rows)
                 {
-                    string l_key = (string)(l_row[a_key_field].ToString());
+                    string l_key = l_row[a_key_field].ToString();
                     DataTable l_table = l_list[l_key] as DataTable;
                     if (l_table == null)
                     {
@@ -1495,8 +1492,7 @@ namespace lib.util
             try
             {
                 l_t = File.OpenText(a_filename);
-                string l_data = l_t.ReadToEnd();
-                return l_data;
+                return l_t.ReadToEnd();
             }
             finally
             {
@@ -2247,18 +2243,17 @@ namespace lib.util
 
         private static string hashString(string a_hash_method, string a_value)
         {
-            string l_hash_method = a_hash_method;
-            if (Library.isEmpty(l_hash_method))
+            if (Library.isEmpty(a_hash_method))
             {
                 return a_value;
             }
             System.Security.Cryptography.HashAlgorithm l_hash;
             // create hashed value
-            if (l_hash_method == "SHA1")
+            if (a_hash_method == "SHA1")
             {
                 l_hash = new System.Security.Cryptography.SHA1CryptoServiceProvider();
             }
-            else if (l_hash_method == "MD5")
+            else if (a_hash_method == "MD5")
             {
                 l_hash = new System.Security.Cryptography.MD5CryptoServiceProvider();
             }
@@ -2449,16 +2444,15 @@ namespace lib.util
 
         public static void joinString(StringBuilder a_text, string a_delimiter, params string[] a_strings)
         {
-            StringBuilder l_text = a_text;
             foreach (string l_str in a_strings)
             {
                 if (!Library.isEmpty(l_str))
                 {
-                    if (l_text.Length > 0)
+                    if (a_text.Length > 0)
                     {
-                        l_text.Append(a_delimiter);
+                        a_text.Append(a_delimiter);
                     }
-                    l_text.Append(l_str);
+                    a_text.Append(l_str);
                 }
             }
         }

@@ -52,8 +52,7 @@ namespace lib.util
 				Library.writeTextFile("ScriptCompilerError.cs",a_script);
 				throw new Exception(error.ToString()); 
 			} 	
-			Assembly a = cr.CompiledAssembly; 
-			object o = a.CreateInstance(a_class_name); 
+			object o = cr.CompiledAssembly.CreateInstance(a_class_name); 
 
 			// CreateInstance returns null when the name, which must include its namespace, matches
 			// no type.

@@ -254,8 +254,7 @@ namespace lib.util
 						return null;
 					}else{
 						//get next item to run
-						SeqMessage m=(SeqMessage)q.Dequeue();
-						return m;
+						return (SeqMessage)q.Dequeue();
 					}
 				}else{
 					return null;
