@@ -24,12 +24,12 @@ namespace lib.proxy
 			lib.util.Library.debugOut(this, a_msg, a_param);
 		}
 
-		#region IClientService Members
+		#region IService Members
 		public void connectServerService () {
 		}
 		#endregion
 
-		#region IBoardcast Members
+		#region IBroadcastCentre Members
 
 		public void sendMsgToAllSite(StreamingMessage a_obj){
 			DateTime t_start = System.DateTime.Now;
@@ -71,7 +71,7 @@ namespace lib.proxy
 
 		#endregion
 
-		#region IStreamingBroadcast Members
+		#region IStreamingSource Members
 
 		/// <summary>
 		/// 

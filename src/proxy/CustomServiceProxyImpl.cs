@@ -24,7 +24,7 @@ namespace lib.proxy
 			lib.util.Library.debugOut(this, a_msg, a_param);
 		}
 
-		#region IClientService Members
+		#region IService Members
 		public void connectServerService () {
 		}
 		#endregion

@@ -28,7 +28,7 @@ namespace lib.proxy
         }
 
 
-        #region EsService members
+        #region IService members
 
         public void connectServerService()
         {

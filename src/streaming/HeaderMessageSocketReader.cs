@@ -78,7 +78,7 @@ namespace lib.streaming {
         debugOut("message size after header received = {0}", arg.messageSize);
 
         // if messageSize not define, convert header to messageSize
-        if (arg.messageSize < 0) setDefaultHeaderSize(arg);
+        if (arg.messageSize < 0) setDefaultMessageSize(arg);
         debugOut("message size after set default header = {0}", arg.messageSize);
         if (arg.messageSize < 0) {
           // no message has this size, so the rest of the stream cannot be read: drop the connection
@@ -112,7 +112,7 @@ namespace lib.streaming {
       parseMessage(a_info);
     }
 
-    private void setDefaultHeaderSize(HeaderMessageSocketReaderEventArgs a_arg) {
+    private void setDefaultMessageSize(HeaderMessageSocketReaderEventArgs a_arg) {
       switch (formatMethod) {
         case MessageFormatMethod.Binary :
           a_arg.messageSize = Library.convertByteArrayToInt(a_arg.header);

@@ -24,11 +24,11 @@ namespace lib.streaming {
     }
 
     public void startRead(Socket a_socket, string a_id) {
-      SocketReaderInfo a_info = new SocketReaderInfo();
-      a_info.socket = a_socket;
-      a_info.id = a_id;
+      SocketReaderInfo l_info = new SocketReaderInfo();
+      l_info.socket = a_socket;
+      l_info.id = a_id;
 
-      startRead(a_info);
+      startRead(l_info);
     }
 
     public void startRead(Socket a_socket) {
@@ -80,33 +80,33 @@ namespace lib.streaming {
 
     private void startReadBack(IAsyncResult a_result) {
       try {
-        SocketReaderInfo a_info = a_result.AsyncState as SocketReaderInfo;
-        if (a_info != null) {
+        SocketReaderInfo l_info = a_result.AsyncState as SocketReaderInfo;
+        if (l_info != null) {
           try {
-            int a_receivedBytes = a_info.socket.EndReceive(a_result);
+            int l_receivedBytes = l_info.socket.EndReceive(a_result);
 
-            if (a_receivedBytes > 0) {
-              byte[] a_readBytes = new byte[a_receivedBytes];
-              Array.Copy(a_info.buffer, 0, a_readBytes, 0, a_receivedBytes);
-              a_info.allReadBytes.Write(a_readBytes);
+            if (l_receivedBytes > 0) {
+              byte[] l_readBytes = new byte[l_receivedBytes];
+              Array.Copy(l_info.buffer, 0, l_readBytes, 0, l_receivedBytes);
+              l_info.allReadBytes.Write(l_readBytes);
 
               try {
-                processMessage(a_info, a_readBytes);
+                processMessage(l_info, l_readBytes);
               } catch (Exception a_ex) {
                 Library.errHandle(this, a_ex);
               }
 
-              startRead(a_info);
-            } else if (a_receivedBytes == 0) {
-              notifySocketDisconnect(a_info);
+              startRead(l_info);
+            } else if (l_receivedBytes == 0) {
+              notifySocketDisconnect(l_info);
 
-              a_info.socket.Close();
+              l_info.socket.Close();
             }
           } catch (Exception a_ex) {
             debugOut("socket disconnected : " + a_ex.Message);
 
-            notifySocketDisconnect(a_info);
-            a_info.socket.Close();
+            notifySocketDisconnect(l_info);
+            l_info.socket.Close();
           }
         } else {
           if (a_result.AsyncState == null) {

@@ -9,15 +9,15 @@ namespace lib.streaming
 	public class SocketReaderBufferPool
 	{
 		private Queue m_FreeBuffers;
-		private int BUFFER_SIZE = 1024;
+		private int bufferSize = 1024;
 
 		public SocketReaderBufferPool(int a_pool_size, int a_buffer_size){
-			BUFFER_SIZE = a_buffer_size;
+			bufferSize = a_buffer_size;
 			m_FreeBuffers = new Queue(a_pool_size);
 
 			for (int i = 0; i < a_pool_size; i++)
 			{
-				m_FreeBuffers.Enqueue(new byte[BUFFER_SIZE]);
+				m_FreeBuffers.Enqueue(new byte[bufferSize]);
 			}
 
 		}

@@ -1824,9 +1824,9 @@ namespace lib.util
 			}
 		}
 
-		public static Stream compressStream(Stream a_input)
+		public static Stream compressStream(Stream a_output)
 		{
-            return ZipCompression.compressStream(a_input);
+            return ZipCompression.compressStream(a_output);
 		}
 
         public static void compressStream(Stream a_input, Stream a_output)

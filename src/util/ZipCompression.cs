@@ -18,12 +18,11 @@ namespace lib.util
     }
 
     /// <summary>
-    /// The wrapped stream is the compressed source to read inflated bytes from. Decompress passes
-    /// its input here, despite the parameter name.
+    /// The wrapped stream is the compressed source to read inflated bytes from.
     /// </summary>
-    public static Stream decompressStream( Stream a_output )
+    public static Stream decompressStream( Stream a_input )
     {
-      return new DecompressStream(a_output, Algorithm.Deflate);
+      return new DecompressStream(a_input, Algorithm.Deflate);
     }
     
     public static void Compress(Stream a_input,
