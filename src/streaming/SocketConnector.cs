@@ -122,9 +122,7 @@ namespace lib.streaming {
           tcpSocket = new SocketConnectorTcpClient(hostName, portNo);
           _socket = tcpSocket.getSocket();
 
-          IPEndPoint l_local = (IPEndPoint) socket.LocalEndPoint;
-          IPEndPoint l_remote = (IPEndPoint) socket.RemoteEndPoint;
-          debugOut(l_local + "-" + l_remote);
+          debugOut(socket.LocalEndPoint + "-" + socket.RemoteEndPoint);
 
           break;
 
